@@ -1,0 +1,6 @@
+namespace GooglePlayGames.BasicApi.Multiplayer {
+	/// <summary>
+	/// Receives the match together with a flag saying whether to launch it directly.
+	/// </summary>
+	public delegate void MatchDelegate(TurnBasedMatch match, bool shouldAutoLaunch);
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+
+namespace GooglePlayGames.BasicApi.SavedGame {
+	/// <summary>
+	/// Receives both conflicting versions with their data; the handler picks one through the
+	/// resolver.
+	/// </summary>
+	public delegate void ConflictCallback(IConflictResolver resolver, ISavedGameMetadata original, byte[] originalData, ISavedGameMetadata unmerged, byte[] unmergedData);
+
+	public enum ConflictResolutionStrategy {
+		UseLongestPlaytime = 0,
+		UseOriginal = 1,
+		UseUnmerged = 2,
+	}
+
+	public interface IConflictResolver {
+		void ChooseMetadata(ISavedGameMetadata chosenMetadata);
+	}
+
+	public interface ISavedGameClient {
+		void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+		void OpenWithManualConflictResolution(string filename, DataSource source, bool prefetchDataOnConflict, ConflictCallback conflictCallback, Action<SavedGameRequestStatus, ISavedGameMetadata> completedCallback);
+		void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback);
+		void ShowSelectSavedGameUI(string uiTitle, uint maxDisplayedSavedGames, bool showCreateSaveUI, bool showDeleteSaveUI, Action<SelectUIStatus, ISavedGameMetadata> callback);
+		void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+		void FetchAllSavedGames(DataSource source, Action<SavedGameRequestStatus, List<ISavedGameMetadata>> callback);
+		void Delete(ISavedGameMetadata metadata);
+	}
+
+	public interface ISavedGameMetadata {
+		bool IsOpen { get; }
+		string Filename { get; }
+		string Description { get; }
+		string CoverImageURL { get; }
+		TimeSpan TotalTimePlayed { get; }
+		DateTime LastModifiedTimestamp { get; }
+	}
+
+	/// <summary>
+	/// Success is 1 and all failures are negative, so test against Success, not against zero.
+	/// </summary>
+	public enum SavedGameRequestStatus {
+		Success = 1,
+		TimeoutError = -1,
+		InternalError = -2,
+		AuthenticationError = -3,
+		BadInputError = -4,
+	}
+
+	/// <summary>
+	/// Both 1 and 2 are non-errors; closing the UI is not a failure.
+	/// </summary>
+	public enum SelectUIStatus {
+		SavedGameSelected = 1,
+		UserClosedUI = 2,
+		InternalError = -1,
+		TimeoutError = -2,
+		AuthenticationError = -3,
+		BadInputError = -4,
+	}
+}
