@@ -1,5 +1,6 @@
 using UnityEngine;
 using Trollpants.CloudOnce;
+using Soomla.Store;
 
 public class PluginManager : MonoBehaviour {
 
@@ -10,6 +11,7 @@ public class PluginManager : MonoBehaviour {
         if (!Cloud.Provider.IsSignedIn) {
             Cloud.Provider.Initialize(false);
         }
+        SoomlaStore.Initialize(new Store());
     }
     private void Start() {
         // The flag is static, so the welcome toast shows once per app run rather than once per

@@ -63,7 +63,7 @@ public class ToastManager : MonoBehaviour {
 		}
 	}
 
-	public void close(bool clearQueue){
+	public void close(bool clearQueue = false){
 		// Zero time makes the next Update close an open toast.
 		time = 0;
 		if (clearQueue)

@@ -1,0 +1,114 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The player's typed input: one command a line, each run against the live scene.
+/// </summary>
+public static class Commands
+{
+    public static void Execute(string line)
+    {
+        string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
+        string arg = words.Length > 1 ? words[1] : string.Empty;
+        switch (words[0])
+        {
+            case "wait":
+                Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                break;
+            case "left":
+                Key("LeftArrow");
+                break;
+            case "right":
+                Key("RightArrow");
+                break;
+            case "key":
+                Key(arg);
+                break;
+            case "tap":
+                float[] xy = arg.Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                Engine.TouchAt(xy[0], xy[1]);
+                Engine.Step();
+                break;
+            case "click":
+                Click(arg);
+                break;
+            case "drag":
+                Engine.MouseHeld = true;
+                Engine.Live<ScrollRect>().First().Drag(float.Parse(arg, CultureInfo.InvariantCulture));
+                Engine.Step();
+                Engine.MouseHeld = false;
+                break;
+            case "show":
+                Show();
+                break;
+            default:
+                Engine.Print("unknown command: " + words[0]);
+                break;
+        }
+    }
+
+    static void Key(string name)
+    {
+        Engine.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
+        Engine.Step();
+    }
+
+    /// <summary>
+    /// Presses the named button if a player could: it is active and interactable, and the screen
+    /// it sits on, if any, is open.
+    /// </summary>
+    public static bool Click(string name)
+    {
+        Button button = Engine.Live<Button>().FirstOrDefault(b => b.name == name && b.enabled && b.interactable && (ScreenOf(b.transform) == null || ScreenOf(b.transform).isOpen));
+        if (button == null)
+        {
+            Engine.Print("no button " + name + " to click");
+            return false;
+        }
+        button.onClick.Invoke();
+        Engine.Step();
+        return true;
+    }
+
+    static UIScreen ScreenOf(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            UIScreen s = t.GetComponent<UIScreen>();
+            if (s != null)
+            {
+                return s;
+            }
+        }
+        return null;
+    }
+
+    static void Show()
+    {
+        UIManager ui = UIManager.instance;
+        Engine.Print("screen: " + (ui.currentScreen == null ? "-" : ui.currentScreen.name));
+        foreach (UIScreen s in Engine.Live<UIScreen>().Where(s => s.isOpen))
+        {
+            foreach (Text t in Engine.Live<Text>().Where(t => ScreenOf(t.transform) == s && t.text != string.Empty))
+            {
+                Engine.Print("  " + t.name + ": " + t.text);
+            }
+            foreach (Toggler t in Engine.Live<Toggler>().Where(t => ScreenOf(t.transform) == s))
+            {
+                Engine.Print("  " + t.name + ": " + t.animator.currentState);
+            }
+        }
+        if (ToastManager.instance.isOpen)
+        {
+            Engine.Print("toast: " + ToastManager.instance.text.text);
+        }
+        Engine.Print("souls: " + EconomyManager.instance.souls);
+    }
+}
