@@ -79,12 +79,17 @@ public static class Commands
 
     static UIScreen ScreenOf(Transform t)
     {
+        return Up<UIScreen>(t);
+    }
+
+    static T Up<T>(Transform t) where T : Component
+    {
         for (; t != null; t = t.parent)
         {
-            UIScreen s = t.GetComponent<UIScreen>();
-            if (s != null)
+            T c = t.GetComponent<T>();
+            if (c != null)
             {
-                return s;
+                return c;
             }
         }
         return null;
@@ -96,7 +101,8 @@ public static class Commands
         Engine.Print("screen: " + (ui.currentScreen == null ? "-" : ui.currentScreen.name));
         foreach (UIScreen s in Engine.Live<UIScreen>().Where(s => s.isOpen))
         {
-            foreach (Text t in Engine.Live<Text>().Where(t => ScreenOf(t.transform) == s && t.text != string.Empty))
+            // A floating text shows only while its animation plays.
+            foreach (Text t in Engine.Live<Text>().Where(t => ScreenOf(t.transform) == s && t.text != string.Empty && (Up<FloatingText>(t.transform) == null || Up<FloatingText>(t.transform).animator.stateTime < 1f)))
             {
                 Engine.Print("  " + t.name + ": " + t.text);
             }

@@ -271,9 +271,9 @@ public class Carousel : MonoBehaviour
 
         float containerPosition = -canvas.transform.position.x;
 
-        // Centres slot count - currentIndex - 1 on the canvas. Moving then reads currentIndex back
+        // Centres slot currentIndex on the canvas, where Update snaps. Moving then reads currentIndex back
         // from this position.
-        float correctedPosition = (count-currentIndex-1) * (width * screenRatio) - (containerPosition);
+        float correctedPosition = currentIndex * (width * screenRatio) - (containerPosition);
         this.transform.position = new Vector2(correctedPosition, this.transform.position.y);
 
         // Moves the first count - currentIndex slots to the end of the sibling order, so they draw
@@ -363,7 +363,7 @@ public class Carousel : MonoBehaviour
 
         float containerPosition = -canvas.transform.position.x;
 
-        float correctedPosition = (count - currentIndex - 1) * (width * screenRatio) - (containerPosition);
+        float correctedPosition = currentIndex * (width * screenRatio) - (containerPosition);
         this.transform.position = new Vector2(correctedPosition, this.transform.position.y);
 
         for (int i = 0; i < count - currentIndex; i++)

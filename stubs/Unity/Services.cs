@@ -404,7 +404,9 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            Task.Run(Fetch);
+            // Frames run faster than real time here, so the request is awaited at once; the
+            // coroutine that yields it still resumes on the next frame.
+            Task.Run(Fetch).Wait();
         }
 
         async Task Fetch()

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameAnalyticsSDK;
+using Trollpants.CloudOnce;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does (its scenes, its commands) on a PlayerPrefs file of the test's own.
+/// </summary>
+static class Play
+{
+    public static string Prefs;
+    public static readonly List<string> Printed = new List<string>();
+
+    public static void Start(Action<string> prefs = null, bool testScript = false)
+    {
+        Prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));
+        if (prefs != null)
+        {
+            prefs(Prefs);
+        }
+        Restart(testScript);
+    }
+
+    /// <summary>A new start on the same PlayerPrefs file, as when the app is opened again.</summary>
+    public static void Restart(bool testScript = false)
+    {
+        Printed.Clear();
+        Engine.Print = Printed.Add;
+        Engine.Reset(Prefs);
+        Cloud.Reset();
+        EtceteraAndroid.Pending.Clear();
+        GameAnalytics.Errors.Clear();
+        HZInterstitialAd.Shown = 0;
+        PluginManager.tutorialShown = false;
+        Scenes.Register(testScript);
+        Engine.LoadScene(0);
+        Engine.Step();
+    }
+
+    /// <summary>Writes saved settings before the start, as an earlier run would have.</summary>
+    public static Action<string> Saved(params (string key, int value)[] values)
+    {
+        return path =>
+        {
+            Engine.Reset(path);
+            foreach (var (key, value) in values)
+            {
+                PlayerPrefs.SetInt(key, value);
+            }
+        };
+    }
+
+    public static void Do(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Commands.Execute(command);
+        }
+    }
+}
