@@ -102,7 +102,7 @@ public static class Commands
         foreach (UIScreen s in Engine.Live<UIScreen>().Where(s => s.isOpen))
         {
             // A floating text shows only while its animation plays.
-            foreach (Text t in Engine.Live<Text>().Where(t => ScreenOf(t.transform) == s && t.text != string.Empty && (Up<FloatingText>(t.transform) == null || Up<FloatingText>(t.transform).animator.stateTime < 1f)))
+            foreach (Text t in Engine.Live<Text>().Where(t => ScreenOf(t.transform) == s && t.text != string.Empty && (Up<FloatingText>(t.transform) == null || Up<FloatingText>(t.transform).animator.currentState != null && Up<FloatingText>(t.transform).animator.stateTime < 1f)))
             {
                 Engine.Print("  " + t.name + ": " + t.text);
             }
@@ -110,6 +110,10 @@ public static class Commands
             {
                 Engine.Print("  " + t.name + ": " + t.animator.currentState);
             }
+        }
+        if (Boss.instance != null && Boss.instance.tapDirectionSprites.Exists(a => a != null))
+        {
+            Engine.Print("arrows: " + string.Join(" ", Boss.instance.tapDirectionSprites.Where(a => a != null).Select(a => a.name.StartsWith("ArrowRight") ? "right" : "left")));
         }
         if (ToastManager.instance.isOpen)
         {

@@ -37,9 +37,11 @@ public static class Scenes
         rigMoves = false;
         rig.State("special_stagger", 0.5f);
         boss = new AnimatorController();
+        // The fight clips loop: when endOfFightAnimation picks the one playing again, Play keeps it and
+        // its next loop is the next fight.
         for (int i = 1; i <= 4; i++)
         {
-            boss.State("fight" + i, 4f).Event(1f, "enqueueNewTaps").Event(3.5f, "grunt").Event(4f, "endOfFightAnimation");
+            boss.State("fight" + i, 4f, true).Event(1f, "enqueueNewTaps").Event(3.5f, "grunt").Event(4f, "endOfFightAnimation");
         }
         boss.State("fatality", 3f).Event(0.5f, "hatSwap").Event(1f, "playDeathSound").Event(3f, "endOfFatalityAnimation");
         boss.State("death", 2f).Event(0.5f, "grunt").Event(2f, "gameOver");
