@@ -20,7 +20,7 @@ public static class Scenes
         // The pause screen counts down on unscaled time, since the game runs at 0.0001 meanwhile.
         pause = new AnimatorController { unscaledTime = true };
         pause.State("Open", 0.25f).Set(0.25f, "isOpen", true);
-        pause.State("Close", 3f).Set(0f, "isOpen", false).Event(0f, "setCountdown", "3").Event(1f, "setCountdown", "2").Event(2f, "setCountdown", "1").Event(3f, "unPause");
+        pause.State("Close", 3f).Set(3f, "isOpen", false).Event(0f, "setCountdown", "3").Event(1f, "setCountdown", "2").Event(2f, "setCountdown", "1").Event(3f, "unPause");
         toast = new AnimatorController();
         toast.State("Open", 0.3f).Set(0f, "isOpen", true);
         toast.State("Close", 0.3f).Set(0.3f, "isOpen", false);
@@ -472,7 +472,8 @@ public static class Scenes
         player.rangeCollider.size = new Vector2(4f, 10f);
         player.rangeCollider.isTrigger = true;
         range.SetActive(false);
-        player.stopper = Obj("stopper", r, 0f, -1000f);
+        // On the player's row, so a dash reaches it; hit() moves it 20 ahead of the player.
+        player.stopper = Obj("stopper", r, 1000f, 0f);
         player.stopper.AddComponent<BoxCollider2D>().isTrigger = true;
 
         MasterGenerator master = Obj("MasterGenerator", r).AddComponent<MasterGenerator>();
