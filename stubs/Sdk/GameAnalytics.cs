@@ -21,28 +21,17 @@ namespace GameAnalyticsSDK
     {
         public enum GAErrorSeverity
         {
-            GAErrorSeverityUndefined = 0,
             GAErrorSeverityDebug = 1,
-            GAErrorSeverityInfo = 2,
-            GAErrorSeverityWarning = 3,
-            GAErrorSeverityError = 4,
-            GAErrorSeverityCritical = 5,
         }
     }
 
     public class Game
     {
         public string Name { get; private set; }
-        public int ID { get; private set; }
-        public string GameKey { get; private set; }
-        public string SecretKey { get; private set; }
 
         public Game(string name, int id, string gameKey, string secretKey)
         {
             Name = name;
-            ID = id;
-            GameKey = gameKey;
-            SecretKey = secretKey;
         }
     }
 }

@@ -9,14 +9,10 @@ namespace Soomla
     public abstract class SoomlaEntity
     {
         public string ItemId { get; private set; }
-        public string Name { get; private set; }
-        public string Description { get; private set; }
 
         protected SoomlaEntity(string itemId, string name, string description)
         {
             ItemId = itemId;
-            Name = name;
-            Description = description;
         }
     }
 }
@@ -27,9 +23,6 @@ namespace Soomla.Store
     {
         int GetVersion();
         VirtualGood[] GetGoods();
-        VirtualCurrency[] GetCurrencies();
-        VirtualCurrencyPack[] GetCurrencyPacks();
-        VirtualCategory[] GetCategories();
     }
 
     public abstract class PurchaseType
@@ -39,25 +32,17 @@ namespace Soomla.Store
     // A good bought through the platform's market (Google Play) for real money.
     public class PurchaseWithMarket : PurchaseType
     {
-        public string ProductId { get; private set; }
-        public double Price { get; private set; }
-
         public PurchaseWithMarket(string productId, double price)
         {
-            ProductId = productId;
-            Price = price;
         }
     }
 
     public abstract class VirtualGood : SoomlaEntity
     {
-        public PurchaseType PurchaseType { get; private set; }
-
         // Argument order as src/Store.cs writes it: ITEM ID, ITEM NAME, ITEM Description, purchase.
         protected VirtualGood(string itemId, string name, string description, PurchaseType purchaseType)
             : base(itemId, name, description)
         {
-            PurchaseType = purchaseType;
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for part of the Unity engine API (UnityEngine): the Animator, driven by states the host describes
-// (length, timed events and field sets, next state, bool transitions) instead of animation clips.
+// (length, timed events and field sets, bool transitions) instead of animation clips.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -17,15 +17,12 @@ namespace UnityEngine
             public object value;
         }
 
-        public readonly string name;
         public readonly float length;
         public readonly bool loop;
-        public string next;
         internal readonly List<Item> items = new List<Item>();
 
         public AnimState(string name, float length, bool loop = false)
         {
-            this.name = name;
             this.length = length;
             this.loop = loop;
         }
@@ -44,13 +41,6 @@ namespace UnityEngine
             return this;
         }
 
-        // host: the state played when this (non-looping) state reaches its end.
-        public AnimState Then(string next)
-        {
-            this.next = next;
-            return this;
-        }
-
         void Add(Item item)
         {
             int i = items.Count;
@@ -62,7 +52,6 @@ namespace UnityEngine
     public class AnimatorController
     {
         public bool unscaledTime;
-        public string defaultState;
         readonly Dictionary<string, AnimState> states = new Dictionary<string, AnimState>();
         readonly List<(string param, bool value, string state)> boolTransitions = new List<(string, bool, string)>();
 
@@ -100,7 +89,7 @@ namespace UnityEngine
         public float stateTime;
         public float speed = 1f;
 
-        bool played;        // Play ran at least once (else the controller's default state starts)
+        bool played;        // Play ran at least once
         bool fresh;         // items at exactly stateTime fire on the next update (just after Play)
         int playSerial;     // changes on every Play, so an event that plays another state stops the old one
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
@@ -109,7 +98,6 @@ namespace UnityEngine
 
         // Without a time, as in Unity, a state that is already playing goes on instead of restarting.
         public void Play(string state) { Play(state, -1, float.NegativeInfinity); }
-        public void Play(string state, int layer) { Play(state, layer, float.NegativeInfinity); }
 
         public void Play(string state, int layer, float normalizedTime)
         {
@@ -135,12 +123,6 @@ namespace UnityEngine
             if (target != null && target != currentState) Play(target);
         }
 
-        public bool GetBool(string name)
-        {
-            bool v;
-            return bools.TryGetValue(name, out v) && v;
-        }
-
         public void SetFloat(string name, float value) { floats[name] = value; }
         public void SetInteger(string name, int value) { ints[name] = value; }
 
@@ -153,7 +135,6 @@ namespace UnityEngine
 
         void Tick()
         {
-            if (!played && controller != null && controller.defaultState != null) Play(controller.defaultState);
             if (currentState == null) return;
             float dt = (controller != null && controller.unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             if (dt <= 0f) return;
@@ -181,7 +162,6 @@ namespace UnityEngine
                     inclusive = true;
                     continue;
                 }
-                if (s.next != null) Play(s.next);
                 return;
             }
         }

@@ -21,7 +21,6 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object other)
         {
             if (ReferenceEquals(other, null)) return destroyed;
@@ -34,7 +33,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object o) { Engine.DestroyNow(o); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
-        public static Object Instantiate(Object original) { return Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, true, position, rotation); }
 
         // Shallow copy, used when instantiating plain assets (not object trees).
@@ -53,7 +51,6 @@ namespace UnityEngine
         internal bool active = true;
         Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -65,8 +62,6 @@ namespace UnityEngine
 
         public Transform transform { get { return tr; } }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) { return tag == t; }
-        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
@@ -105,8 +100,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName, object value = null) { Engine.SendMessage(this, methodName, value); }
-
         public static GameObject Find(string name)
         {
             foreach (GameObject g in Engine.objects)
@@ -136,8 +129,6 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public bool CompareTag(string t) { return owner.tag == t; }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public void SendMessage(string methodName, object value = null) { owner.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -154,8 +145,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Engine.EnabledChanged(mb);
             }
         }
-
-        public bool isActiveAndEnabled { get { return isEnabled && owner != null && owner.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -170,11 +159,9 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => ReferenceEquals(c.routine, routine)); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
-        public void CancelInvoke() { Engine.CancelInvokes(this); }
     }
 
     public class Transform : Component, IEnumerable
@@ -203,12 +190,6 @@ namespace UnityEngine
         {
             get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
             set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
@@ -247,9 +228,7 @@ namespace UnityEngine
             Engine.ActiveChanged(owner, before);
         }
 
-        public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
         public Transform Find(string path)
         {
@@ -284,14 +263,12 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 
-    public class YieldInstruction { }
-
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone;
     }
 
-    public class Coroutine : YieldInstruction
+    public class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;

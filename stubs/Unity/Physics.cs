@@ -22,8 +22,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float bounciness;
-        public float friction = 0.4f;
     }
 
     public class Collider2D : Behaviour
@@ -31,16 +29,6 @@ namespace UnityEngine
         public Vector2 offset;
         public bool isTrigger;
         public PhysicsMaterial2D sharedMaterial;
-
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 center, half;
-                WorldBox(out center, out half);
-                return new Bounds(center, new Vector3(half.x * 2f, half.y * 2f, 0f));
-            }
-        }
 
         // The box before the transform: local size and whether the transform's scale applies.
         internal virtual Vector2 LocalSize { get { return Vector2.one; } }
@@ -90,7 +78,6 @@ namespace UnityEngine
     public class HingeJoint2D : Behaviour
     {
         public JointMotor2D motor;
-        public bool useMotor;
     }
 
     public static class Physics2D

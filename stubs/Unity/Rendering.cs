@@ -6,12 +6,7 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        public Color color = Color.white;
-
-        public void SetColor(string property, Color value)
-        {
-            if (property == "_Color") color = value;
-        }
+        public void SetColor(string property, Color value) { }
     }
 
     public class Renderer : Component
@@ -24,8 +19,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Bounds bounds;
-
-        public Sprite() : this(1f, 1f) { }
 
         // host: a blank placeholder sprite of the given size in world units.
         public Sprite(float width, float height)
@@ -42,13 +35,6 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width, height;
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class LineRenderer : Renderer
@@ -63,8 +49,6 @@ namespace UnityEngine
             set { Array.Resize(ref positions, Math.Max(0, value)); }
         }
 
-        public void SetVertexCount(int count) { positionCount = count; }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index >= positions.Length) positionCount = index + 1;
@@ -72,18 +56,6 @@ namespace UnityEngine
         }
 
         public Vector3 GetPosition(int index) { return positions[index]; }
-
-        public void SetWidth(float start, float end)
-        {
-            startWidth = start;
-            endWidth = end;
-        }
-
-        public void SetColors(Color start, Color end)
-        {
-            startColor = start;
-            endColor = end;
-        }
     }
 
     public class AudioClip : Object
@@ -97,7 +69,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float pitch = 1f;
         public float volume = 1f;
-        public bool loop;
         bool playing;
 
         public bool isPlaying { get { return playing; } }
@@ -109,7 +80,6 @@ namespace UnityEngine
     {
         readonly string content;
 
-        public TextAsset() : this("") { }
         public TextAsset(string text) { content = text; }
 
         public string text { get { return content; } }

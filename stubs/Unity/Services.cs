@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine API (UnityEngine): time, application, scenes, resources, player prefs, WWW, input, screen, camera, system info and logging.
+// Stand-in for the Unity engine API (UnityEngine): time, application, scenes, resources, player prefs, WWW, input, screen, camera and system info.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,19 +19,18 @@ namespace UnityEngine
 
     public static class Time
     {
-        static double scaled, unscaled;
+        static double scaled;
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; } = Engine.FrameTime;
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; } = Engine.FrameTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Reset()
         {
-            scaled = unscaled = 0;
-            time = unscaledTime = 0f;
+            scaled = 0;
+            time = 0f;
             deltaTime = unscaledDeltaTime = Engine.FrameTime;
             timeScale = 1f;
             frameCount = 0;
@@ -43,9 +42,7 @@ namespace UnityEngine
             unscaledDeltaTime = Engine.FrameTime;
             deltaTime = Engine.FrameTime * timeScale;
             scaled += deltaTime;
-            unscaled += Engine.FrameTime;
             time = (float)scaled;
-            unscaledTime = (float)unscaled;
         }
     }
 
@@ -82,11 +79,10 @@ namespace UnityEngine
         public static int height { get; internal set; } = 1920;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -117,12 +113,7 @@ namespace UnityEngine
         {
             keys.AddRange(pendingKeys);
             pendingKeys.Clear();
-            foreach (Touch t in pendingTouches)
-            {
-                Touch n = t;
-                n.fingerId = touches.Count;
-                touches.Add(n);
-            }
+            touches.AddRange(pendingTouches);
             pendingTouches.Clear();
         }
 
@@ -141,10 +132,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public static Camera main
         {
@@ -188,13 +176,6 @@ namespace UnityEngine
                 return id;
             }
         }
-    }
-
-    public static class Debug
-    {
-        public static void Log(object message) { Engine.Print(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Engine.Print("[warning] " + message); }
-        public static void LogError(object message) { Engine.Print("[error] " + message); }
     }
 
     public static class PlayerPrefs
@@ -288,15 +269,6 @@ namespace UnityEngine
             data[key] = new KeyValuePair<string, string>("string", value ?? "");
             Save();
         }
-
-        public static bool HasKey(string key) { Ensure(); return data.ContainsKey(key); }
-
-        public static void DeleteAll()
-        {
-            Ensure();
-            data.Clear();
-            Save();
-        }
     }
 
     public static class Resources
@@ -362,7 +334,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
@@ -442,6 +413,5 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static void LoadScene(int sceneBuildIndex) { Application.LoadLevel(sceneBuildIndex); }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         [SerializeField] List<Action> listeners = new List<Action>();
 
         public void AddListener(Action call) { listeners.Add(call); }
-        public void RemoveListener(Action call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke()
         {
@@ -28,8 +26,6 @@ namespace UnityEngine.Events
         [SerializeField] List<Action<T>> listeners = new List<Action<T>>();
 
         public void AddListener(Action<T> call) { listeners.Add(call); }
-        public void RemoveListener(Action<T> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke(T arg)
         {
@@ -54,7 +50,6 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite;
         public float fillAmount = 1f;
     }
 
