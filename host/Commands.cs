@@ -20,7 +20,10 @@ public static class Commands
         switch (words[0])
         {
             case "wait":
-                Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                if (Numbers(arg, 1) is float[] seconds)
+                {
+                    Engine.Run(seconds[0]);
+                }
                 break;
             case "left":
                 Key("LeftArrow");
@@ -32,16 +35,22 @@ public static class Commands
                 Key(arg);
                 break;
             case "tap":
-                float[] xy = arg.Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
-                Engine.TouchAt(xy[0], xy[1]);
-                Engine.Step();
+                if (Numbers(arg, 2) is float[] xy)
+                {
+                    Engine.TouchAt(xy[0], xy[1]);
+                    Engine.Step();
+                }
                 break;
             case "click":
                 Click(arg);
                 break;
             case "drag":
+                if (!(Numbers(arg, 1) is float[] dx))
+                {
+                    break;
+                }
                 Engine.MouseHeld = true;
-                Engine.Live<ScrollRect>().First().Drag(float.Parse(arg, CultureInfo.InvariantCulture));
+                Engine.Live<ScrollRect>().First().Drag(dx[0]);
                 Engine.Step();
                 Engine.MouseHeld = false;
                 break;
@@ -56,17 +65,38 @@ public static class Commands
 
     static void Key(string name)
     {
-        Engine.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), name, true));
+        KeyCode key;
+        if (!Enum.TryParse(name, true, out key))
+        {
+            Engine.Print("no key " + name);
+            return;
+        }
+        Engine.KeyDown(key);
         Engine.Step();
+    }
+
+    /// <summary>The count numbers in arg, or null after saying what was wrong.</summary>
+    static float[] Numbers(string arg, int count)
+    {
+        string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        float[] values = new float[words.Length];
+        if (words.Length != count || words.Where((w, i) => !float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out values[i])).Any())
+        {
+            Engine.Print("expected " + count + " number(s), not: " + arg);
+            return null;
+        }
+        return values;
     }
 
     /// <summary>
     /// Presses the named button if a player could: it is active and interactable, and the screen
-    /// it sits on, if any, is open.
+    /// it sits on, if any, is open. An open popup covers everything else: then only a button on an
+    /// open popup can be pressed.
     /// </summary>
     public static bool Click(string name)
     {
-        Button button = Engine.Live<Button>().FirstOrDefault(b => b.name == name && b.enabled && b.interactable && (ScreenOf(b.transform) == null || ScreenOf(b.transform).isOpen));
+        bool popupOpen = Engine.Live<UIScreen>().Any(s => s.isPopup && s.isOpen);
+        Button button = Engine.Live<Button>().FirstOrDefault(b => b.name == name && b.enabled && b.interactable && (ScreenOf(b.transform) == null ? !popupOpen : ScreenOf(b.transform).isOpen && (ScreenOf(b.transform).isPopup || !popupOpen)));
         if (button == null)
         {
             Engine.Print("no button " + name + " to click");

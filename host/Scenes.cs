@@ -361,7 +361,7 @@ public static class Scenes
         Obj("InputManager", m).AddComponent<InputManager>();
 
         DailyReward daily = Obj("DailyReward", m).AddComponent<DailyReward>();
-        daily.pop = Popup<UIPopup>("DailyRewardPopup", ui, "Daily reward");
+        daily.pop = Popup<UIPopup>("DailyRewardPopup", ui, "Daily reward", p => p.close);
         daily.dayText = Label("DayText", daily.pop.transform);
         daily.dailyRewardSlots = new DailyRewardButton[5];
         long[] slotSouls = { 500, 1000, 0, 0, 0 };

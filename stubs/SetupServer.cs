@@ -1,6 +1,6 @@
 // Stand-in for the game's setup server (http://setup.example/sf/ws/setup.php?deviceid=...): a
 // small HTTP/1.1 server on 127.0.0.1 that answers with HTTPManager.SetupData's JSON - the server's
-// time and the grants it was started with. Reached through http_proxy, so it also takes the
+// time in UTC and the grants it was started with. Reached through http_proxy, so it also takes the
 // proxy form of the request line.
 using System;
 using System.Globalization;
@@ -126,7 +126,7 @@ public class SetupServer
     // HTTPManager.SetupData as JSON.
     public string Json()
     {
-        string time = DateTime.Now.AddDays(DayOffset).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        string time = DateTime.UtcNow.AddDays(DayOffset).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         return "{\"time\":" + Str(time)
             + ",\"adType\":" + Str(AdType)
             + ",\"rewardText\":" + Str(RewardText)

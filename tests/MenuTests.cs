@@ -76,6 +76,8 @@ public class MenuTests
         Play.Do("key Escape", "wait 1");
         Assert.Same(ui.exitPopUp, ui.currentScreen);
         Assert.True(ui.mainScreen.isOpen);
+        // The popup covers the menu beneath it: only the popup's buttons can be pressed.
+        Assert.False(Commands.Click("Play"));
         Play.Do("click ExitPopupNo", "wait 1");
         Assert.Same(ui.mainScreen, ui.currentScreen);
         Assert.False(ui.exitPopUp.isOpen);

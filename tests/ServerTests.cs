@@ -79,12 +79,13 @@ public class ServerTests
         // The game-over path passes no time: nothing happens.
         daily.show(null);
         Assert.Equal(-1, PlayerPrefs.GetInt("dailyRewardLastShown", -1));
-        daily.show("2026-03-10 12:00:00");
-        daily.show("2026-03-10 23:00:00");
+        daily.show("2026-03-10 10:00:00");
+        daily.show("2026-03-10 11:00:00");
         Assert.Equal(1, PlayerPrefs.GetInt("dailyRewardCount", 0));
         Assert.False(daily.pop.isOpen);
         Assert.Equal(0, economy.souls);
-        Assert.Equal(31 * 3600, Assert.Single(EtceteraAndroid.Pending).Seconds);
+        // The first call's 10:00 UTC is moved to local time; the reminder is due at 19:00 the next day.
+        Assert.Equal(33 * 3600 - (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.MinValue).TotalSeconds, Assert.Single(EtceteraAndroid.Pending).Seconds);
 
         // A run in progress is never interrupted.
         GameManager.instance.state = "playing";
