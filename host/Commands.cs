@@ -45,14 +45,13 @@ public static class Commands
                 Click(arg);
                 break;
             case "drag":
-                if (!(Numbers(arg, 1) is float[] dx))
+                if (Numbers(arg, 1) is float[] dx)
                 {
-                    break;
+                    Engine.MouseHeld = true;
+                    Engine.Live<ScrollRect>().First().Drag(dx[0]);
+                    Engine.Step();
+                    Engine.MouseHeld = false;
                 }
-                Engine.MouseHeld = true;
-                Engine.Live<ScrollRect>().First().Drag(dx[0]);
-                Engine.Step();
-                Engine.MouseHeld = false;
                 break;
             case "show":
                 Show();
@@ -79,11 +78,14 @@ public static class Commands
     static float[] Numbers(string arg, int count)
     {
         string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        float[] values = new float[words.Length];
-        if (words.Length != count || words.Where((w, i) => !float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out values[i])).Any())
+        float[] values = new float[count];
+        for (int i = 0; i < count; i++)
         {
-            Engine.Print("expected " + count + " number(s), not: " + arg);
-            return null;
+            if (words.Length != count || !float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out values[i]))
+            {
+                Engine.Print("expected " + count + " number(s), not: " + arg);
+                return null;
+            }
         }
         return values;
     }
