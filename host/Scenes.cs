@@ -509,7 +509,7 @@ public static class Scenes
         b.anything = Obj("Anything", root.transform).transform;
         b.directionSpriteLeft = Engine.Prefab(null, () => { GameObject go = Obj("ArrowLeft"); go.AddComponent<SpriteRenderer>(); return go; });
         b.directionSpriteRight = Engine.Prefab(null, () => { GameObject go = Obj("ArrowRight"); go.AddComponent<SpriteRenderer>(); return go; });
-        // Boss reads textAssets[1]: lines of 1 (right) and 0 (left), each ending in the "\r" its parser strips.
-        b.textAssets = new[] { new TextAsset("1,1\r"), new TextAsset("1,0\r\n0,1,1\r\n0,0,1\r") };
+        // Boss reads textAssets[1]: a sequence a line, 1 (right) and 0 (left).
+        b.textAssets = new[] { new TextAsset("1,1\n"), new TextAsset("1,0\n0,1,1\n0,0,1\n") };
     }
 }

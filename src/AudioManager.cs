@@ -274,7 +274,7 @@ public class AudioManager : MonoBehaviour
     {
         if (soundOn)
         {
-            swingSource.clip = WeaponManager.instance.getSwingSound();
+            swingSource.clip = gruntClips[Random.Range(0, gruntClips.Length)];
             swingSource.Play();
         }
     }
@@ -292,7 +292,7 @@ public class AudioManager : MonoBehaviour
     {
         if (soundOn)
         {
-            effect1Source.clip = lightningClip;
+            effect1Source.clip = shieldClip;
             effect1Source.Play();
         }
     }
@@ -300,7 +300,7 @@ public class AudioManager : MonoBehaviour
     {
         if (soundOn)
         {
-            effect2Source.clip = shieldClip;
+            effect2Source.clip = lightningClip;
             effect2Source.Play();
         }
     }

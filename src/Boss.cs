@@ -85,8 +85,8 @@ public class Boss : MonoBehaviour
 			}
 
 			// Once the sequence is cleared the animation resumes at normal speed, undoing the 0.05
-			// slow-down.
-			if(queue.Count == 0)
+			// slow-down; a wrong tap has already ended the fight.
+			if(queue.Count == 0 && !isEnding)
 			{
 				CameraManager.instance.flash(Color.white, 4f);		
 				animator.speed = 1f;
@@ -124,11 +124,10 @@ public class Boss : MonoBehaviour
 			int random = 5;
 
 			// random is 5, so this always reads textAssets[1].
-			string[] moves = textAssets[random-4].text.Split('\n');
+			string[] moves = textAssets[random-4].text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 			moves = moves[Random.Range(0, moves.Length)].Split(',');
-			// Strips the last character of the final entry, so a line such as "1,0,1\r" ends as
-			// "1".
-			moves[moves.Length-1] = moves[moves.Length-1].Remove(moves[moves.Length-1].Length-1);
+			// Trims the final entry, so a line such as "1,0,1 " ends as "1".
+			moves[moves.Length-1] = moves[moves.Length-1].Trim();
 			tapTime = Time.time;
 			for(int i = 0; i < moves.Length; i++)
 			{

@@ -191,7 +191,7 @@ public class CharacterController : MonoBehaviour
         {
             anim.speed = 1;
         }
-        else if (playerState == "standing")
+        else if (isPlayer && playerState == "standing")
         {
             anim.speed = 1;
         }
@@ -406,7 +406,7 @@ public class CharacterController : MonoBehaviour
     public void killed(bool effectKill = false)
     {
         randomGotHitString = effectKill; // if regular attack play normal anim, if not play alternative getHitAnim
-        duration3 = Time.time + 0.35f;
+        player.duration3 = Time.time + 0.35f;
         // Disabling this collider first keeps further triggers from reaching an NPC that is
         // already dying.
         GetComponent<Collider2D>().enabled = false;

@@ -43,9 +43,8 @@ public class DailyReward : MonoBehaviour {
             DateTime time = DateTime.Now;
             if (serverTime != null)
             {
-                // Converts the server time to local time using the offset taken at
-                // DateTime.MinValue.
-                time = Convert.ToDateTime(serverTime) + TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.MinValue);
+                // Converts the server's UTC time to local time, daylight saving included.
+                time = Convert.ToDateTime(serverTime).ToLocalTime();
             }
 
             // Comparing only the day of the year means a gap of exactly one year counts as the
@@ -53,7 +52,7 @@ public class DailyReward : MonoBehaviour {
             if (serverTime != null && time.DayOfYear != lastShown)
             {
                 count = PlayerPrefs.GetInt("dailyRewardCount", 0) + 1;
-                if (count == 0)
+                if (count == 1)
                 {
                     day1Shown = false;
                 }

@@ -70,7 +70,7 @@ public class HatManager : MonoBehaviour
             info.name = null;
             info.nonUpgradableValues = new float[2];
             info.upgradableValues = new int[3];
-            string[] lines = h.text.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = h.text.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
             foreach (var l in lines)
             {
                 if (l.Contains("Name:"))
@@ -84,11 +84,11 @@ public class HatManager : MonoBehaviour
                 }
                 else if (l.Contains("U1:"))
                 {
-                    info.nonUpgradableValues[0] = float.Parse(l.Trim().Replace("U1: ", string.Empty));
+                    info.nonUpgradableValues[0] = float.Parse(l.Trim().Replace("U1: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (l.Contains("U2:"))
                 {
-                    info.nonUpgradableValues[1] = float.Parse(l.Trim().Replace("U2: ", string.Empty));
+                    info.nonUpgradableValues[1] = float.Parse(l.Trim().Replace("U2: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (l.Contains("Rank:"))
                 {
@@ -116,7 +116,7 @@ public class HatManager : MonoBehaviour
 
     public bool buyHat()
     {
-        if (EconomyManager.instance.trySpendSouls(hatInfos[viewedHat].price, "Hat", "viewedHat", true))
+        if (EconomyManager.instance.trySpendSouls(hatInfos[viewedHat].price, "Hat", viewedHat, true))
         {
             purchasedHats.Add(this.viewedHat);
             this.selectedHat = this.viewedHat;

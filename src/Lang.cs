@@ -71,6 +71,7 @@ public class Lang
 					}
 				}
 			}
+			reader.Close();
 		}
 	}
 	

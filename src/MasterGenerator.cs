@@ -117,11 +117,11 @@ public class MasterGenerator : MonoBehaviour
 		leftNumbers = new int[tempWave1.Length];
 		for(int i = 0; i < tempWave1.Length; i++)
 		{
-			leftWave[i] = float.Parse(tempWave1[i]);
+			leftWave[i] = float.Parse(tempWave1[i], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		for(int i = 0; i < tempWave2.Length; i++)
 		{
-			rightWave[i] = float.Parse(tempWave2[i]);
+			rightWave[i] = float.Parse(tempWave2[i], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		// The coroutines are started by name, so the method names must stay exactly as they are.
 		StartCoroutine("spawnLeft", leftWave);

@@ -34,6 +34,7 @@ public class MiscManager : MonoBehaviour
             {
                 count = 0;
                 UIManager.instance.openRatePopup();
+                alreadyRated = true;
                 PlayerPrefs.SetInt("alreadyRated", 1);
             }
             PlayerPrefs.SetInt("rateus", count);

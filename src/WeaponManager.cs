@@ -217,9 +217,8 @@ public class WeaponManager : MonoBehaviour
             weaponInfo.nonUpgradableValues = new float[2];
             weaponInfo.upgradableValues = new int[3];
 
-            // Splits on the platform newline, so a file saved with other line endings stays one
-            // line and only its first matching key is read.
-            foreach (string line in asset.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries))
+            // Splits on either line ending, whatever the platform's newline.
+            foreach (string line in asset.text.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries))
             {
                 // Matching is by substring, so order matters: a line containing "Name:" is never
                 // tested for the other keys.
@@ -238,11 +237,11 @@ public class WeaponManager : MonoBehaviour
                 }
                 else if (line.Contains("U1:"))
                 {
-                    weaponInfo.nonUpgradableValues[0] = float.Parse(line.Trim().Replace("U1: ", string.Empty));
+                    weaponInfo.nonUpgradableValues[0] = float.Parse(line.Trim().Replace("U1: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (line.Contains("U2:"))
                 {
-                    weaponInfo.nonUpgradableValues[1] = float.Parse(line.Trim().Replace("U2: ", string.Empty));
+                    weaponInfo.nonUpgradableValues[1] = float.Parse(line.Trim().Replace("U2: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (line.Contains("Index:"))
                 {
@@ -288,7 +287,7 @@ public class WeaponManager : MonoBehaviour
             // reads Idle.
             int state = 0;
             Move move = new Move();
-            foreach (string line in asset.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries))
+            foreach (string line in asset.text.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries))
             {
                 if (state == 0)
                 {
@@ -785,6 +784,8 @@ public class WeaponManager : MonoBehaviour
     public void endEffects()
     {
         StopAllCoroutines();
+        CameraManager.instance.toggleGrayscale(false, new Color(0.5f, 1f, 0.5f, 0.4f));
+        Time.timeScale = 1f;
     }
 
     public IEnumerator timeSlow()
@@ -802,8 +803,7 @@ public class WeaponManager : MonoBehaviour
             yield return false;
         }
         CameraManager.instance.toggleGrayscale(false, new Color(0.5f, 1f, 0.5f, 0.4f));
-        // Stopping the coroutine early, for example through endEffects, skips this reset and
-        // leaves the time scale and the grayscale effect unchanged.
+        // Stopping the coroutine early skips this reset; endEffects makes it in its place.
         Time.timeScale = 1f;
     }
 

@@ -71,6 +71,8 @@ public class BossTests
         Assert.True(game.bossMode);
         Assert.Empty(player.leftGenerator.npcs.Concat(player.rightGenerator.npcs));
         Until(() => game.state == "loadingBossStage2");
+        // Sequences as a plain text file: a line each, the last one ended too.
+        Boss.instance.textAssets[1] = new TextAsset("1,0,1\n0,1\n");
         Assert.NotNull(WeaponManager.instance.copiedWeapon);
         Assert.False(WeaponManager.instance.realWeaponSprite.gameObject.activeSelf);
         Play.Do("wait 1");
@@ -87,6 +89,7 @@ public class BossTests
 
         while (boss.animator.currentState != "fatality")
         {
+            Assert.Contains(string.Join(",", Answers()), new[] { "right,left,right", "left,right" });
             Play.Do(Answers());
             Until(() => Arrows() || boss.animator.currentState == "fatality");
         }
@@ -110,6 +113,7 @@ public class BossTests
         // Each tap is checked against the oldest arrow left, so the first answer again is wrong.
         Play.Do(keys[0], keys[0]);
         Assert.Equal("death", boss.animator.currentState);
+        Assert.Equal(0f, CameraManager.instance.flashImage.color.g);
         Assert.True(boss.tapDirectionSprites.All(a => a == null));
         Assert.Equal(0.4f, Time.timeScale);
 

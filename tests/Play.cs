@@ -25,8 +25,8 @@ static class Play
         Restart(testScript);
     }
 
-    /// <summary>A new start on the same PlayerPrefs file, as when the app is opened again.</summary>
-    public static void Restart(bool testScript = false)
+    /// <summary>A new start on the same PlayerPrefs file, as when the app is opened again; assets registers files of the test's own.</summary>
+    public static void Restart(bool testScript = false, Action assets = null)
     {
         Printed.Clear();
         Engine.Print = Printed.Add;
@@ -37,6 +37,7 @@ static class Play
         HZInterstitialAd.Shown = 0;
         PluginManager.tutorialShown = false;
         Scenes.Register(testScript);
+        assets?.Invoke();
         Engine.LoadScene(0);
         Engine.Step();
     }

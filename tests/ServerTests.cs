@@ -85,7 +85,7 @@ public class ServerTests
         Assert.False(daily.pop.isOpen);
         Assert.Equal(0, economy.souls);
         // The first call's 10:00 UTC is moved to local time; the reminder is due at 19:00 the next day.
-        Assert.Equal(33 * 3600 - (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.MinValue).TotalSeconds, Assert.Single(EtceteraAndroid.Pending).Seconds);
+        Assert.Equal(33 * 3600 - (int)TimeZoneInfo.Local.GetUtcOffset(new DateTime(2026, 3, 10, 10, 0, 0, DateTimeKind.Utc)).TotalSeconds, Assert.Single(EtceteraAndroid.Pending).Seconds);
 
         // A run in progress is never interrupted.
         GameManager.instance.state = "playing";
