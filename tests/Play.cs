@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using GameAnalyticsSDK;
 using Trollpants.CloudOnce;
@@ -15,14 +16,14 @@ static class Play
     public static string Prefs;
     public static readonly List<string> Printed = new List<string>();
 
-    public static void Start(Action<string> prefs = null, bool testScript = false)
+    public static void Start(Action<string> prefs = null, bool testScript = false, Action assets = null)
     {
         Prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));
         if (prefs != null)
         {
             prefs(Prefs);
         }
-        Restart(testScript);
+        Restart(testScript, assets);
     }
 
     /// <summary>A new start on the same PlayerPrefs file, as when the app is opened again; assets registers files of the test's own.</summary>
@@ -53,6 +54,21 @@ static class Play
                 PlayerPrefs.SetInt(key, value);
             }
         };
+    }
+
+    /// <summary>Runs body as on a device set to this locale, then puts the test's own back.</summary>
+    public static void InCulture(string name, Action body)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo(name);
+            body();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     public static void Do(params string[] commands)

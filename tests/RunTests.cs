@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Trollpants.CloudOnce;
 using Trollpants.CloudOnce.Internal;
@@ -195,25 +194,16 @@ public class RunTests
         // "2,4-1": the front enemy stands 100 + gap x 12.5 out (the left list read from its end),
         // the rest a gap apart; the seed picks which half goes left. Gaps read the same on a
         // device whose locale writes decimals with a comma.
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
+        foreach (var (seed, wave, left, right) in new[] { (1, "2,4-1", new[] { -150f, -175f }, new[] { 112.5f }), (0, "2,4-1", new[] { -112.5f }, new[] { 125f, 175f }), (1, "1.5,4-1.5", new[] { -150f, -168.75f }, new[] { 118.75f }) })
         {
-            foreach (var (seed, wave, left, right) in new[] { (1, "2,4-1", new[] { -150f, -175f }, new[] { 112.5f }), (0, "2,4-1", new[] { -112.5f }, new[] { 125f, 175f }), (1, "1.5,4-1.5", new[] { -150f, -168.75f }, new[] { 118.75f }) })
-            {
-                HatManager.instance.lightning();
-                Gm.difficulty = 0f;
-                master.waveString = wave;
-                Random.InitState(seed);
-                master.sendWave();
-                Play.Do("wait 0.1");
-                Assert.Equal(left, P.leftGenerator.npcs.Select(n => n.transform.position.x));
-                Assert.Equal(right, P.rightGenerator.npcs.Select(n => n.transform.position.x));
-            }
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
+            HatManager.instance.lightning();
+            Gm.difficulty = 0f;
+            master.waveString = wave;
+            Random.InitState(seed);
+            Play.InCulture("de-DE", master.sendWave);
+            Play.Do("wait 0.1");
+            Assert.Equal(left, P.leftGenerator.npcs.Select(n => n.transform.position.x));
+            Assert.Equal(right, P.rightGenerator.npcs.Select(n => n.transform.position.x));
         }
     }
 

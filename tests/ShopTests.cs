@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -117,23 +116,13 @@ public class ShopTests
     [Fact]
     public void DefinitionsReadTheirDecimalsWhateverTheDevicesLocale()
     {
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        try
+        Play.InCulture("de-DE", () => Play.Start(assets: () =>
         {
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            Play.Start();
-            Play.Restart(false, () =>
-            {
-                Engine.Register("Hats/Definitions/Cap", new TextAsset("Name: Cap\nPrice: 500\nU1: 1.5\nU2: 1\nIndex: 1\n"));
-                Engine.Register("Weapons/Definitions/Weapons/Strike", new TextAsset("Name: Strike\nCategory: Sword\nPrice: 1000\nU1: 8.5\nU2: 1\nIndex: 2\nType: Blade\n"));
-            });
-            Assert.Equal(1.5f, HatManager.instance.hatInfos["Cap"].nonUpgradableValues[0]);
-            Assert.Equal(8.5f, WeaponManager.instance.weaponInfos["Strike"].range);
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
+            Engine.Register("Hats/Definitions/Cap", new TextAsset("Name: Cap\nPrice: 500\nU1: 1.5\nU2: 1\nIndex: 1\n"));
+            Engine.Register("Weapons/Definitions/Weapons/Strike", new TextAsset("Name: Strike\nCategory: Sword\nPrice: 1000\nU1: 8.5\nU2: 1\nIndex: 2\nType: Blade\n"));
+        }));
+        Assert.Equal(1.5f, HatManager.instance.hatInfos["Cap"].nonUpgradableValues[0]);
+        Assert.Equal(8.5f, WeaponManager.instance.weaponInfos["Strike"].range);
     }
 
     [Fact]
