@@ -360,7 +360,7 @@ public class CharacterController : MonoBehaviour
                         WeaponManager.instance.clearEffects();
                         playerState = "recoveringAfterMiss";
                         duration = Time.time + HatManager.instance.getRecoveryTime();
-                        CameraManager.instance.flash(Constants.missedColor, 3f);
+                        CameraManager.instance.flash(Constants.missedColor, Constants.missedFlashSpeed);
                     }
                 }
                 else

@@ -216,7 +216,7 @@ public class GameManager : MonoBehaviour
     {
         this.isFirst = true;
         this.bossMode = false;
-        this.difficulty = 3f;
+        this.difficulty = Constants.endlessStartingDifficulty;
         this.currentScore = 0;
         this.soulsCollected = 0;
         this.minionsKilled = 0;
@@ -327,11 +327,11 @@ public class GameManager : MonoBehaviour
     public void enemyKilled(bool effectKill = false)
     {
 
-        if (this.difficulty < 6f)
+        if (this.difficulty < Constants.endlessMaxDifficulty)
             this.difficulty += 0.0225f;
 
-        if (difficulty > 6f)
-            difficulty = 6f;
+        if (difficulty > Constants.endlessMaxDifficulty)
+            difficulty = Constants.endlessMaxDifficulty;
 
         int souls = WeaponManager.instance.drainSouls(effectKill);
 
@@ -351,7 +351,7 @@ public class GameManager : MonoBehaviour
         this.soulsCollected += souls;
         this.minionsKilled++;
         this.bossMinionCount++;
-        if (bossMinionCount == 80)
+        if (bossMinionCount == Constants.spiderBossMinionThreshold)
             bossButton.Play("Open");
 
         this.currentScore += (int)(difficulty * difficulty * difficulty / 10f) - 1;
@@ -367,7 +367,7 @@ public class GameManager : MonoBehaviour
         this.bossMode = false;
         this.bossMinionCount -= 120;
         this.bossesKilled++;
-        int souls = 75 * WeaponManager.instance.drainSouls(false);
+        int souls = Constants.bossSoulMultiplier * WeaponManager.instance.drainSouls(false);
 
         if (EconomyManager.instance.hasCloak)
             souls *= 3;

@@ -30,7 +30,7 @@ public class MiscManager : MonoBehaviour
             count++;
             // The popup opens on the thirteenth call after a reset, since count starts at zero and
             // is raised before the check.
-            if (count > 12)
+            if (count > Constants.rateUsAppearCount)
             {
                 count = 0;
                 UIManager.instance.openRatePopup();
@@ -52,7 +52,7 @@ public class MiscManager : MonoBehaviour
 
     public void delayedSoul()
     {
-        EconomyManager.instance.gainSouls(1000, true);
+        EconomyManager.instance.gainSouls(Constants.rateUsReward, true);
     }
 
     public void addLocalPush(string title, string subtitle, string text, string id, int time)

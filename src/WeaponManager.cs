@@ -792,13 +792,13 @@ public class WeaponManager : MonoBehaviour
     {
         UIManager.instance.newFloatingText("", 3);
         CameraManager.instance.toggleGrayscale(true, new Color(0.5f, 1f, 0.5f, 0.4f));
-        var duration = Time.time + 2;
+        var duration = Time.time + Constants.slowDuration;
         while (Time.time < duration)
         {
             if (!UIManager.instance.paused)
             {
                 // Applied every frame so a pause can override it; skipped while paused.
-                Time.timeScale = 0.6f;
+                Time.timeScale = Constants.slowAmount;
             }
             yield return false;
         }
