@@ -88,8 +88,8 @@ public class AudioManager : MonoBehaviour
     {
         audioSource = GetComponent<AudioSource>();
         // Both settings default to on when no preference is stored yet.
-        soundOn = (PlayerPrefs.GetInt("soundOn", 1) == 1) ? true : false;
-        musicOn = (PlayerPrefs.GetInt("musicOn", 1) == 1) ? true : false;
+        soundOn = PlayerPrefs.GetInt("soundOn", 1) == 1;
+        musicOn = PlayerPrefs.GetInt("musicOn", 1) == 1;
 
         if (soundOn)
         {

@@ -19,7 +19,7 @@ class BranchLightning : MonoBehaviour
         Start = start;
         End = end;
 
-        GameObject bolt = (GameObject)Instantiate(boltPrefab);
+        GameObject bolt = Instantiate(boltPrefab);
         LightningBolt script = bolt.GetComponent<LightningBolt>();
         script.Initialize(5);
         script.ActivateBolt(start, end, Color.white, 1f);
@@ -45,7 +45,7 @@ class BranchLightning : MonoBehaviour
             // on a 100-unit bolt gives 30 to 45 units, rotated ±30°.
             Vector2 subEnd = (Vector2)(boltRot * (Random.Range(0.5f, 0.75f) * dir * (1f - weightings[i]))) + subStart;
 
-            bolt = (GameObject)Instantiate(boltPrefab);
+            bolt = Instantiate(boltPrefab);
             LightningBolt subScript = bolt.GetComponent<LightningBolt>();
             subScript.Initialize(5);
             subScript.ActivateBolt(subStart, subEnd, Color.white, 1f);

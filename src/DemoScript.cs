@@ -51,7 +51,7 @@ public class DemoScript : MonoBehaviour
         // this pool.
         for (int i = 0; i < maxBolts; ++i)
         {
-            GameObject obj = (GameObject)Instantiate(BoltPrefab);
+            GameObject obj = Instantiate(BoltPrefab);
             obj.transform.parent = go.transform;
             obj.GetComponent<LightningBolt>().Initialize(25);
             obj.SetActive(false);
@@ -65,10 +65,10 @@ public class DemoScript : MonoBehaviour
     {
         // Maps main-camera world points to lightning-camera world points through screen space,
         // after lowering them 17.43 units.
-        Vector2 start = (Vector2)lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(pp1 - new Vector3(0, 17.43f, 0)));
-        Vector2 end = (Vector2)lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(pp2 - new Vector3(0, 17.43f, 0)));
+        Vector2 start = lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(pp1 - new Vector3(0, 17.43f, 0)));
+        Vector2 end = lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(pp2 - new Vector3(0, 17.43f, 0)));
 
-        GameObject branchClone = (GameObject)Instantiate(BranchPrefab);
+        GameObject branchClone = Instantiate(BranchPrefab);
         BranchLightning script = branchClone.GetComponent<BranchLightning>();
         script.Initialize(start, end, BoltPrefab);
         branchesObj.Add(branchClone);
@@ -175,7 +175,7 @@ public class DemoScript : MonoBehaviour
             // is chained from that end, one unit further right.
             if (Vector2.Distance(lightningEnd, lightningCam.transform.position) < 25f)
             {
-                obj = (GameObject)Instantiate(BoltPrefab);
+                obj = Instantiate(BoltPrefab);
                 script = obj.GetComponent<LightningBolt>();
                 script.Initialize(5);
                 script.ActivateBolt(lightningEnd, lightningEnd + lightningVelocity, Color.white, 1f);

@@ -355,7 +355,7 @@ public class GameManager : MonoBehaviour
             bossButton.Play("Open");
 
         this.currentScore += (int)(difficulty * difficulty * difficulty / 10f) - 1;
-        this.gameScoreText.text = "" + (int)this.currentScore;
+        this.gameScoreText.text = "" + this.currentScore;
 
         if (this.currentScore > StatManager.instance.highestScore)
             this.gameHighscoreText.text = string.Empty + this.currentScore;
@@ -379,7 +379,7 @@ public class GameManager : MonoBehaviour
         UIManager.instance.newFloatingText("+" + souls + " SOULS", 0);
         this.soulsCollected += souls;
         this.currentScore += 200;
-        this.gameScoreText.text = "" + (int)this.currentScore;
+        this.gameScoreText.text = "" + this.currentScore;
 
         if (this.currentScore > StatManager.instance.highestScore)
             this.gameHighscoreText.text = string.Empty + this.currentScore;

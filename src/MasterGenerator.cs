@@ -140,7 +140,7 @@ public class MasterGenerator : MonoBehaviour
 		for(int i = leftWave.Length-1; i >= 0; i--)
 		{
 			yield return false;
-			GameObject npc = (GameObject) Instantiate(leftGenerator.prefab);		
+			GameObject npc = Instantiate(leftGenerator.prefab);		
 			npc.name = "npc";
 			npc.transform.SetParent(GameManager.instance.mainObject.transform);
 			CharacterController npcSc = npc.GetComponent<CharacterController>();
@@ -179,7 +179,7 @@ public class MasterGenerator : MonoBehaviour
 		for(int i = 0; i < rightWave.Length; i++)
 		{
 			yield return false;
-			GameObject npc = (GameObject) Instantiate(rightGenerator.prefab);
+			GameObject npc = Instantiate(rightGenerator.prefab);
 			npc.transform.SetParent(GameManager.instance.mainObject.transform);
 			npc.name = "npc";
 			CharacterController npcSc = npc.GetComponent<CharacterController>();

@@ -24,7 +24,7 @@ public class NpcGenerator : MonoBehaviour {
 		prefab = Resources.Load<GameObject> ("Prefabs/Character" + side.ToString());
 		// Edits the loaded prefab itself, so every copy spawned from it inherits this setup; side
 		// 2 gives a yaw of 90°.
-		prefab.transform.localRotation = Quaternion.Euler (new Vector3 (0, (float)side * 90f - 90f, 0));
+		prefab.transform.localRotation = Quaternion.Euler (new Vector3 (0, side * 90f - 90f, 0));
 		prefabSc = prefab.GetComponent<CharacterController> ();
 		prefabSc.generator = this;
 		prefabSc.isPlayer = false;

@@ -35,7 +35,7 @@ public class Store : IStoreAssets {
 	}
 	
 	/** Static Final Members **/
-	public const string NO_ADS_LIFETIME_PRODUCT_ID = ("noads");
+	public const string NO_ADS_LIFETIME_PRODUCT_ID = "noads";
 	
 	/** Virtual Goods **/
 		

@@ -824,7 +824,7 @@ public class WeaponManager : MonoBehaviour
         effectList = new Animator[effectListPrefabs.Length];
         for (int i = 0; i < effectListPrefabs.Length; ++i)
         {
-            effectList[i] = (Animator)Instantiate(effectListPrefabs[i]);
+            effectList[i] = Instantiate(effectListPrefabs[i]);
         }
     }
 
