@@ -121,10 +121,7 @@ public class Boss : MonoBehaviour
 		{
 			animator.speed = 0.05f;
 			
-			int random = 5;
-
-			// random is 5, so this always reads textAssets[1].
-			string[] moves = textAssets[random-4].text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] moves = textAssets[1].text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 			moves = moves[Random.Range(0, moves.Length)].Split(',');
 			// Trims the final entry, so a line such as "1,0,1 " ends as "1".
 			moves[moves.Length-1] = moves[moves.Length-1].Trim();

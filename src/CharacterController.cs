@@ -233,8 +233,7 @@ public class CharacterController : MonoBehaviour
         {
             if (actionQueue.Count > 0)
             {
-                int actioni = actionQueue.Dequeue();
-                if (actioni == -1)
+                if (actionQueue.Dequeue() == -1)
                 {
                     leftAction();
                 }

@@ -45,14 +45,12 @@ public class DemoScript : MonoBehaviour
         inactiveBoltsObj = new List<GameObject>();
         branchesObj = new List<GameObject>();
 
-        GameObject go = gameObject;
-
         // Prewarms 100 inactive bolts of 25 segments each; CreatePooledBolt only takes bolts from
         // this pool.
         for (int i = 0; i < maxBolts; ++i)
         {
             GameObject obj = Instantiate(BoltPrefab);
-            obj.transform.parent = go.transform;
+            obj.transform.parent = transform;
             obj.GetComponent<LightningBolt>().Initialize(25);
             obj.SetActive(false);
 
@@ -80,10 +78,9 @@ public class DemoScript : MonoBehaviour
         //Remove completed bolts
         GameObject obj;
         LightningBolt script;
-        int num = activeBoltsObj.Count;
         // Iterates backwards so RemoveAt does not skip entries; finished bolts go back to the
         // inactive pool.
-        for (int i = num - 1; i >= 0; --i)
+        for (int i = activeBoltsObj.Count - 1; i >= 0; --i)
         {
             obj = activeBoltsObj[i];
             script = obj.GetComponent<LightningBolt>();

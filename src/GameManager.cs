@@ -239,8 +239,7 @@ public class GameManager : MonoBehaviour
         
         loadBackground();
 
-        AsyncOperation async = Application.LoadLevelAdditiveAsync(1);
-        yield return async;
+        yield return Application.LoadLevelAdditiveAsync(1);
         if (HatManager.instance.dropped)
         {
             CharacterController.player.hat.sprite = null;
@@ -254,10 +253,9 @@ public class GameManager : MonoBehaviour
         this.state = "playing";
         this.mainObject = GameObject.FindWithTag("GameMode");
         CameraManager.instance.flash(Color.white, 1f);
-        var tempToastStr = "Click right or left side of the screen to attack";
         if (this.isFirst)
         {
-            ToastManager.instance.newToast(tempToastStr, 3, 0f);
+            ToastManager.instance.newToast("Click right or left side of the screen to attack", 3, 0f);
             ToastManager.instance.newToast("If you attack too early you will need to wait to be able to attack again", 4, 1f);
             this.isFirst = false;
         }
@@ -295,8 +293,7 @@ public class GameManager : MonoBehaviour
         if (this.bossObject != null)
             UnityEngine.Object.Destroy(this.bossObject);
 
-        AsyncOperation async = Application.LoadLevelAdditiveAsync(2);
-        yield return async;
+        yield return Application.LoadLevelAdditiveAsync(2);
 
         if (HatManager.instance.dropped)
             Boss.instance.hat.sprite = null;
@@ -308,9 +305,7 @@ public class GameManager : MonoBehaviour
 
         this.bossObject.transform.position = new Vector3(Camera.main.transform.position.x + 50f, this.bossObject.transform.position.y, this.bossObject.transform.position.z);
         
-        var tempToastStr = "Now thats a big spider! When indicator arrows appear on the boss tap on the sides of your screen in the order shown";
-        
-        ToastManager.instance.newToast(tempToastStr, 5, 0f);
+        ToastManager.instance.newToast("Now thats a big spider! When indicator arrows appear on the boss tap on the sides of your screen in the order shown", 5, 0f);
         ToastManager.instance.newToast("If you dont tap fast enough or tap the wrong side wou will die", 3, 0.2f);
         
         while (Mathf.Abs(Camera.main.transform.position.x - Boss.instance.spider.transform.position.x) > 3)

@@ -149,8 +149,7 @@ public class HatManager : MonoBehaviour
 
     public void changeViewedHat(int index)
     {
-        var i = index;
-        this.viewedHat = this.hatInfoIndexes[i];
+        this.viewedHat = this.hatInfoIndexes[index];
 
         if (this.purchasedHats.Contains(this.viewedHat))
             this.selectedHat = this.viewedHat;

@@ -146,16 +146,14 @@ public class WeaponManager : MonoBehaviour
 
     public void activateWeaponCategory(bool forGame)
     {
-        string category;
         if (!forGame)
         {
-            category = weaponInfos[viewedWeapon].category;
+            loadedCategory = weaponInfos[viewedWeapon].category;
         }
         else
         {
-            category = weaponInfos[selectedWeapon].category;
+            loadedCategory = weaponInfos[selectedWeapon].category;
         }
-        loadedCategory = category;
     }
 
     void loadCategory()
@@ -211,7 +209,6 @@ public class WeaponManager : MonoBehaviour
 
         foreach (TextAsset asset in assets)
         {
-            int state = 0;
             WeaponInfo weaponInfo = new WeaponInfo();
             weaponInfo.name = null;
             weaponInfo.nonUpgradableValues = new float[2];
@@ -347,7 +344,6 @@ public class WeaponManager : MonoBehaviour
             // Clip names must be unique; a repeated name throws and stops loading the rest.
             sounds.Add(clip.name, clip);
         }
-        clips = null;
     }
 
     public bool buyWeapon()
@@ -389,8 +385,7 @@ public class WeaponManager : MonoBehaviour
 
     public void changeViewedWeapon(int index)
     {
-        int selectedIndex = index;
-        viewedWeapon = weaponInfoIndexes[selectedIndex];
+        viewedWeapon = weaponInfoIndexes[index];
         if (purchasedWeapons.Contains(viewedWeapon))
         {
             // Browsing onto an owned weapon also equips it; unowned ones are only previewed.
