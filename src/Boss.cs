@@ -44,20 +44,20 @@ public class Boss : MonoBehaviour
 	{
 		delayBetweenTap = 1.5f;
 		animationsPlayQue.Add(Random.Range(0, 4));
-		int[] a = new int[fightingAnimationList.Count-1];
-		for(int i = 0; i < a.Length; i++)
+		int[] order = new int[fightingAnimationList.Count-1];
+		for(int i = 0; i < order.Length; i++)
 		{
-			a[i] = i+1;
+			order[i] = i+1;
 		}
-		for(int i = 0; i < a.Length; i++)
+		for(int i = 0; i < order.Length; i++)
 		{
 			// r ranges over i..Length-1, so every remaining index has an equal chance and none
 			// repeats.
-			int r = Random.Range(i, a.Length);
-			int temp = a[r];
+			int r = Random.Range(i, order.Length);
+			int temp = order[r];
 			animationsPlayQue.Add(temp);
-			a[r] = a[i];
-			a[i] = temp;		
+			order[r] = order[i];
+			order[i] = temp;		
 		}
 		animator.Play(fightingAnimationList[animationsPlayQue[0]]);
 		animationsPlayQue.RemoveAt(0);
@@ -72,9 +72,9 @@ public class Boss : MonoBehaviour
 		if(queue.Count > 0)
 		{
 			tapTime = Time.time;
-			bool k = (bool)queue.Dequeue();
+			bool expectedRight = (bool)queue.Dequeue();
 
-			if(isRight != k)
+			if(isRight != expectedRight)
 			{
 				die();
 			}
@@ -128,25 +128,25 @@ public class Boss : MonoBehaviour
 			tapTime = Time.time;
 			for(int i = 0; i < moves.Length; i++)
 			{
-				GameObject temp = null; 
+				GameObject arrow = null; 
 				// The arrows are spaced 5 units apart and centred on the holder, 10 units above
 				// it; four moves give offsets -10, -5, 0 and 5.
-				Vector3 v3 = new Vector3(holder.transform.position.x+(i-moves.Length/2f)*5, holder.transform.position.y+10, holder.transform.position.z);
+				Vector3 position = new Vector3(holder.transform.position.x+(i-moves.Length/2f)*5, holder.transform.position.y+10, holder.transform.position.z);
 				if(moves[i] == "1")
 				{
 					queue.Enqueue(true);
-					temp = (GameObject)Instantiate(directionSpriteRight, v3, Quaternion.identity);
-					tapDirectionSprites.Add(temp);
+					arrow = (GameObject)Instantiate(directionSpriteRight, position, Quaternion.identity);
+					tapDirectionSprites.Add(arrow);
 				}
 				else if(moves[i] == "0")
 				{
 					queue.Enqueue(false);
-					temp = (GameObject)Instantiate(directionSpriteLeft, v3, Quaternion.identity);
-					tapDirectionSprites.Add(temp);
+					arrow = (GameObject)Instantiate(directionSpriteLeft, position, Quaternion.identity);
+					tapDirectionSprites.Add(arrow);
 				}
-				if(temp != null)
+				if(arrow != null)
 				{
-					temp.transform.SetParent(holder.transform);
+					arrow.transform.SetParent(holder.transform);
 				}
 			}
 		}

@@ -97,31 +97,31 @@ public class MasterGenerator : MonoBehaviour
 	public void sendWave()
 	{
 		// Each side is picked at random, so either half of the string can come from the left.
-		string[] tempStrings = waveString.Split(new char[] {'-'});
-		string[] tempWave1;
-		string[] tempWave2;
+		string[] halves = waveString.Split(new char[] {'-'});
+		string[] leftParts;
+		string[] rightParts;
 		if(Random.Range(0, 2) == 0)
 		{
-			tempWave1 = tempStrings[0].Split(new char[] { ',' });
-			tempWave2 = tempStrings[1].Split(new char[] { ',' });
+			leftParts = halves[0].Split(new char[] { ',' });
+			rightParts = halves[1].Split(new char[] { ',' });
 
 		}
 		else
 		{
-			tempWave1 = tempStrings[1].Split(new char[] { ',' });
-			tempWave2 = tempStrings[0].Split(new char[] { ',' });
+			leftParts = halves[1].Split(new char[] { ',' });
+			rightParts = halves[0].Split(new char[] { ',' });
 		}
-		float[] leftWave = new float[tempWave1.Length];
-		float[] rightWave = new float[tempWave2.Length];
-		rightNumbers = new int[tempWave2.Length];
-		leftNumbers = new int[tempWave1.Length];
-		for(int i = 0; i < tempWave1.Length; i++)
+		float[] leftWave = new float[leftParts.Length];
+		float[] rightWave = new float[rightParts.Length];
+		rightNumbers = new int[rightParts.Length];
+		leftNumbers = new int[leftParts.Length];
+		for(int i = 0; i < leftParts.Length; i++)
 		{
-			leftWave[i] = float.Parse(tempWave1[i], System.Globalization.CultureInfo.InvariantCulture);
+			leftWave[i] = float.Parse(leftParts[i], System.Globalization.CultureInfo.InvariantCulture);
 		}
-		for(int i = 0; i < tempWave2.Length; i++)
+		for(int i = 0; i < rightParts.Length; i++)
 		{
-			rightWave[i] = float.Parse(tempWave2[i], System.Globalization.CultureInfo.InvariantCulture);
+			rightWave[i] = float.Parse(rightParts[i], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		// The coroutines are started by name, so the method names must stay exactly as they are.
 		StartCoroutine("spawnLeft", leftWave);
@@ -207,44 +207,44 @@ public class MasterGenerator : MonoBehaviour
 
 	/// <summary>
 	/// Maps difficulty to a tier: below 3.7 gives 0 and each 0.7 step raises it, up to 4 below 6.5.
-	/// At 6.5 or more temp stays 0.
+	/// At 6.5 or more tier stays 0.
 	/// </summary>
 	public void newString()
 	{
-		int temp = 0;
+		int tier = 0;
         if (GameManager.instance.difficulty < 3.7f)
         {
-            temp = 0;
+            tier = 0;
         }
         else if (GameManager.instance.difficulty < 4.4f)
         {
-            temp = 1;
+            tier = 1;
         }
         else if (GameManager.instance.difficulty < 5.1)
         {
-            temp = 2;
+            tier = 2;
         }
         else if (GameManager.instance.difficulty < 5.8f)
         {
-			temp = 3;
+			tier = 3;
 		}
         else if (GameManager.instance.difficulty < 6.5f)
         {
-			temp = 4;
+			tier = 4;
 		}
 		int random = 0;
 		// Swaps a random entry from 1 up into slot 0 and uses it, so slot 0, which holds the last
 		// wave used, is not picked twice in a row when there are two or more entries.
-		if(waveStrings[temp].Count > 1)
+		if(waveStrings[tier].Count > 1)
 		{
-			random = Random.Range(1, waveStrings[temp].Count);
-			string temporary = waveStrings[temp][random];
-			waveStrings[temp][random] = waveStrings[temp][0];
-			waveStrings[temp][0] = temporary;
+			random = Random.Range(1, waveStrings[tier].Count);
+			string chosen = waveStrings[tier][random];
+			waveStrings[tier][random] = waveStrings[tier][0];
+			waveStrings[tier][0] = chosen;
 		}
-        if (waveStrings[temp].Count > 0)
+        if (waveStrings[tier].Count > 0)
         {
-            waveString = waveStrings[temp][0];
+            waveString = waveStrings[tier][0];
         }
 	}
 }
