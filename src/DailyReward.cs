@@ -60,9 +60,9 @@ public class DailyReward : MonoBehaviour {
                 PlayerPrefs.SetInt("dailyRewardLastShown", lastShown);
 
                 // Seconds from now until 19:00 tomorrow, when the reminder push fires.
-                long hourDifference = (long)time.Date.AddDays(1).AddHours(19).Subtract(time).TotalSeconds;
+                long secondsUntilReminder = (long)time.Date.AddDays(1).AddHours(19).Subtract(time).TotalSeconds;
 
-                MiscManager.instance.addLocalPush("Listen Warrior!", "Just start the game and get your reward!", "Don't miss your daily reward", "dailyReward", (int)hourDifference);
+                MiscManager.instance.addLocalPush("Listen Warrior!", "Just start the game and get your reward!", "Don't miss your daily reward", "dailyReward", (int)secondsUntilReminder);
 
                 PlayerPrefs.SetInt("dailyRewardCount", count);
                 dayText.text = "DAY " + count;

@@ -64,39 +64,39 @@ public class HatManager : MonoBehaviour
     void loadHatsFromFile()
     {
         TextAsset[] hats = Resources.LoadAll<TextAsset>("Hats/Definitions/");
-        foreach (var h in hats)
+        foreach (var asset in hats)
         {
             HatInfo info = new HatInfo();
             info.name = null;
             info.nonUpgradableValues = new float[2];
             info.upgradableValues = new int[3];
-            string[] lines = h.text.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
-            foreach (var l in lines)
+            string[] lines = asset.text.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
+            foreach (var line in lines)
             {
-                if (l.Contains("Name:"))
+                if (line.Contains("Name:"))
                 {
-                    info.name = l.Trim().Replace("Name: ", string.Empty);
+                    info.name = line.Trim().Replace("Name: ", string.Empty);
                     info.spritePath = "Hats/Sprites/" + info.name;
                 }
-                else if (l.Contains("Price:"))
+                else if (line.Contains("Price:"))
                 {
-                    info.price = int.Parse(l.Trim().Replace("Price: ", string.Empty));
+                    info.price = int.Parse(line.Trim().Replace("Price: ", string.Empty));
                 }
-                else if (l.Contains("U1:"))
+                else if (line.Contains("U1:"))
                 {
-                    info.nonUpgradableValues[0] = float.Parse(l.Trim().Replace("U1: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
+                    info.nonUpgradableValues[0] = float.Parse(line.Trim().Replace("U1: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 }
-                else if (l.Contains("U2:"))
+                else if (line.Contains("U2:"))
                 {
-                    info.nonUpgradableValues[1] = float.Parse(l.Trim().Replace("U2: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
+                    info.nonUpgradableValues[1] = float.Parse(line.Trim().Replace("U2: ", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                 }
-                else if (l.Contains("Rank:"))
+                else if (line.Contains("Rank:"))
                 {
-                    info.index = int.Parse(l.Trim().Replace("Rank: ", string.Empty));
+                    info.index = int.Parse(line.Trim().Replace("Rank: ", string.Empty));
                 }
-                else if (l.Contains("Index:"))
+                else if (line.Contains("Index:"))
                 {
-                    info.index = int.Parse(l.Trim().Replace("Index: ", string.Empty));
+                    info.index = int.Parse(line.Trim().Replace("Index: ", string.Empty));
                 }
             }
 
@@ -257,9 +257,9 @@ public class HatManager : MonoBehaviour
     {
         var level = hatInfos[this.selectedHat].upgradableValues[index];
 
-        var levelCalc = hatInfos[this.selectedHat].nonUpgradableValues[1] + 2;
+        var power = hatInfos[this.selectedHat].nonUpgradableValues[1] + 2;
         if (level == 5) return -1;
-        return 100 * (int)Mathf.Pow((int)levelCalc, level+1);
+        return 100 * (int)Mathf.Pow((int)power, level+1);
     }
 
     public bool blockProc()
@@ -295,17 +295,17 @@ public class HatManager : MonoBehaviour
         
         AudioManager.instance.playLightning();
         CameraManager.instance.flash(Color.black, 1);
-        var lgen = CharacterController.player.leftGenerator;
-        var rgen = CharacterController.player.rightGenerator;
-        while (rgen.npcs.Count > 0)
+        var leftGenerator = CharacterController.player.leftGenerator;
+        var rightGenerator = CharacterController.player.rightGenerator;
+        while (rightGenerator.npcs.Count > 0)
         {
-            DemoScript.instance.lightningEffect(CharacterController.player.transform.position, rgen.npcs[0].transform.position);
-            rgen.npcs[0].killed(true);
+            DemoScript.instance.lightningEffect(CharacterController.player.transform.position, rightGenerator.npcs[0].transform.position);
+            rightGenerator.npcs[0].killed(true);
         }
-        while (lgen.npcs.Count > 0)
+        while (leftGenerator.npcs.Count > 0)
         {
-            DemoScript.instance.lightningEffect(CharacterController.player.transform.position, lgen.npcs[0].transform.position);
-            lgen.npcs[0].killed(true);
+            DemoScript.instance.lightningEffect(CharacterController.player.transform.position, leftGenerator.npcs[0].transform.position);
+            leftGenerator.npcs[0].killed(true);
         }
     }
 

@@ -71,7 +71,7 @@ public class StatManager : MonoBehaviour
     /// Adds one run's results to the lifetime totals and counts one death per call; the highest
     /// score is written only when beaten.
     /// </summary>
-    public void saveOnDeath(int score, int kills, int killsBoss, long souls, int hbs)
+    public void saveOnDeath(int score, int kills, int killsBoss, long souls, int blocks)
     {
         if (score > highestScore)
         {
@@ -84,7 +84,7 @@ public class StatManager : MonoBehaviour
         soulsCollected += souls;
         deaths++;
 
-        hatBlocks += hbs;
+        hatBlocks += blocks;
 
         // Only PlayerPrefs is updated here; the stat labels keep the values that Initialize set.
         PlayerPrefs.SetInt("minionKills", minionKills);

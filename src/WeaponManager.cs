@@ -362,25 +362,25 @@ public class WeaponManager : MonoBehaviour
     public void changeViewedWeapon(bool next)
     {
 
-        int selectedIndex = weaponInfos[viewedWeapon].index;
+        int viewedIndex = weaponInfos[viewedWeapon].index;
         if (next)
         {
-            selectedIndex++;
+            viewedIndex++;
             // Wraps around the catalogue, for example index 7 of 8 weapons goes on to 0.
-            if (selectedIndex > weaponInfos.Count - 1)
+            if (viewedIndex > weaponInfos.Count - 1)
             {
-                selectedIndex = 0;
+                viewedIndex = 0;
             }
         }
         else
         {
-            selectedIndex--;
-            if (selectedIndex < 0)
+            viewedIndex--;
+            if (viewedIndex < 0)
             {
-                selectedIndex = weaponInfos.Count - 1;
+                viewedIndex = weaponInfos.Count - 1;
             }
         }
-        changeViewedWeapon(selectedIndex);
+        changeViewedWeapon(viewedIndex);
     }
 
     public void changeViewedWeapon(int index)
