@@ -59,12 +59,12 @@ public class DemoScript : MonoBehaviour
         // Spawns one branch bolt from the origin to (1000, 1000) when the scene starts.
         lightningEffect(Vector3.zero, new Vector3(1000f, 1000f, 0f));
     }
-    public void lightningEffect(Vector3 pp1, Vector3 pp2)
+    public void lightningEffect(Vector3 from, Vector3 to)
     {
         // Maps main-camera world points to lightning-camera world points through screen space,
         // after lowering them 17.43 units.
-        Vector2 start = lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(pp1 - new Vector3(0, 17.43f, 0)));
-        Vector2 end = lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(pp2 - new Vector3(0, 17.43f, 0)));
+        Vector2 start = lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(from - new Vector3(0, 17.43f, 0)));
+        Vector2 end = lightningCam.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(to - new Vector3(0, 17.43f, 0)));
 
         GameObject branchClone = Instantiate(BranchPrefab);
         BranchLightning script = branchClone.GetComponent<BranchLightning>();
@@ -134,16 +134,16 @@ public class DemoScript : MonoBehaviour
         //Branch
         for (int i = branchesObj.Count - 1; i >= 0; --i)
         {
-            BranchLightning script2 = branchesObj[i].GetComponent<BranchLightning>();
-            if (script2.IsComplete)
+            BranchLightning branch = branchesObj[i].GetComponent<BranchLightning>();
+            if (branch.IsComplete)
             {
                 Destroy(branchesObj[i]);
                 branchesObj.RemoveAt(i);
             }
             else
             {
-                script2.UpdateBranch();
-                script2.Draw();
+                branch.UpdateBranch();
+                branch.Draw();
             }
 
         }

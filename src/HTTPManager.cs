@@ -16,20 +16,20 @@ public class HTTPManager : MonoBehaviour
 
     private void OnSetupComplete(string response)
     {
-        var t = JsonConvert.DeserializeObject<SetupData>(response);
-        AdManager.instance.type = t.adType;
-        PlayerPrefs.SetString("adType", t.adType);
-        EconomyManager.instance.gainSouls(t.souls, true);
-        if (t.noads)
+        var setup = JsonConvert.DeserializeObject<SetupData>(response);
+        AdManager.instance.type = setup.adType;
+        PlayerPrefs.SetString("adType", setup.adType);
+        EconomyManager.instance.gainSouls(setup.souls, true);
+        if (setup.noads)
             EconomyManager.instance.getNoAds();
-        if (t.x2souls)
+        if (setup.x2souls)
             EconomyManager.instance.getx2Souls();
-        if (t.unlockAll)
+        if (setup.unlockAll)
             EconomyManager.instance.getUnlockAll();
-        if (t.mastercape)
+        if (setup.mastercape)
             EconomyManager.instance.getMasterCape();
         
-        DailyReward.instance.show(t.time);
+        DailyReward.instance.show(setup.time);
     }
 
 	public IEnumerator MakeHTTPGET(string url, Callback callback)
