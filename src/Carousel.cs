@@ -112,13 +112,13 @@ public class Carousel : MonoBehaviour
     {
         if (canvas == null)
         {
-            canvas = GameObject.Find("Scroller"); ;
+            canvas = GameObject.Find("Scroller");
         }
         float containerPosition = this.transform.position.x - canvas.transform.position.x;
 
         for (int i = 0; i < items.Length; i++)
         {
-            item temp = items[i];
+            item slot = items[i];
 
             if (Mathf.Abs(i - currentIndex) < 2)
             {
@@ -129,12 +129,12 @@ public class Carousel : MonoBehaviour
                 float correctedPosition = -(i * (width * screenRatio) - (containerPosition));
 
                 // Scale and fade
-                temp.button.transform.localScale = (new Vector2(1, 1) * (1f - Mathf.Abs(correctedPosition) / (500 * radius * screenRatio)));
+                slot.button.transform.localScale = (new Vector2(1, 1) * (1f - Mathf.Abs(correctedPosition) / (500 * radius * screenRatio)));
                 // Small or negative scales become zero. A negative scale appears once the distance
                 // exceeds 500 * radius * screenRatio.
-                if (temp.button.transform.localScale.x < 0.2f)
+                if (slot.button.transform.localScale.x < 0.2f)
                 {
-                    temp.button.transform.localScale = Vector2.zero;
+                    slot.button.transform.localScale = Vector2.zero;
                 }
 
                 // Current index
@@ -146,11 +146,11 @@ public class Carousel : MonoBehaviour
                         OnNewItem();
                     }
                      previousIndex = currentIndex;
-                    temp.button.transform.SetAsLastSibling();
+                    slot.button.transform.SetAsLastSibling();
                 }
                 
                 // Moving
-                temp.button.transform.position = new Vector2(correctedPosition * (1f - Mathf.Abs(correctedPosition) / (500 * radius * screenRatio)) + canvas.transform.position.x + offset * screenRatio, temp.button.transform.position.y);
+                slot.button.transform.position = new Vector2(correctedPosition * (1f - Mathf.Abs(correctedPosition) / (500 * radius * screenRatio)) + canvas.transform.position.x + offset * screenRatio, slot.button.transform.position.y);
 
             }
             else
@@ -205,7 +205,7 @@ public class Carousel : MonoBehaviour
 
         if (canvas == null)
         {
-            canvas = GameObject.Find("Scroller"); ;
+            canvas = GameObject.Find("Scroller");
         }
 
 
@@ -305,7 +305,7 @@ public class Carousel : MonoBehaviour
 
         if (canvas == null)
         {
-            canvas = GameObject.Find("Scroller"); ;
+            canvas = GameObject.Find("Scroller");
         }
 
 
